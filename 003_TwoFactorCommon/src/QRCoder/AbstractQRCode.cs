@@ -1,3 +1,4 @@
+using QRCoder;
 namespace TwoFactor.Common.QRCoder
 {
     public abstract class AbstractQRCode

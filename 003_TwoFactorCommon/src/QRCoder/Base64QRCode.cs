@@ -1,3 +1,4 @@
+using QRCoder;
 using System;
 using System.Linq;
 using System.Drawing;

@@ -1,3 +1,4 @@
+using QRCoder;
 namespace TwoFactor.Common.TwoFactor.Providers.Qr
 {
     using System.Drawing;

@@ -1,0 +1,9 @@
+namespace TwoFactor.Common
+{
+    internal enum EnabledStatus
+    {
+        Disabled,
+        Enabled,
+        TooManyGroups
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace TwoFactor.Common.TwoFactor.Providers.Time
+{
+    public interface ITimeProvider
+    {
+        DateTime GetTime();
+    }
+}
