@@ -21,6 +21,7 @@ namespace TwoFactor.Common.Tests
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Folder, "registry"));
             Directory.CreateDirectory(Path.Combine(Folder, "UserDesktop", "files"));
             Directory.CreateDirectory(Path.Combine(Folder, "Clients", "www", "cgi-bin"));
+            Directory.CreateDirectory(Path.Combine(Folder, "Clients", "webserver", "twofa"));
             Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\RalleTo", "installpath", Folder);
             Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\RalleTo\JWTS", "webrootpath", Path.Combine(Folder, "Clients", "www"));
         }
