@@ -1,0 +1,55 @@
+/* Stand-in for the product's native groups helper, groups.dll / groups_x64.dll (built as
+ * libgroups.so and libgroups_x64.so, which Mono loads for them). GetGroupsOf(buffer,
+ * "DOMAIN\user") writes the groups of that user on this machine, one "MACHINE\group" a line,
+ * from the local user and group database; false for an unknown user. Strings are UTF-16, as
+ * the imports' CharSet.Unicode passes them; the caller's buffer holds 1048576 characters. */
+#include <grp.h>
+#include <pwd.h>
+#include <stdint.h>
+#include <stdlib.h>
+#include <unistd.h>
+
+#define BUFFER_CHARS 1048576
+
+/* Appends an ASCII/UTF-8 byte string as UTF-16 code units (names here are ASCII). */
+static size_t append(uint16_t *out, size_t at, const char *text)
+{
+    for (; *text && at < BUFFER_CHARS - 1; text++)
+        out[at++] = (uint16_t)(unsigned char)*text;
+    return at;
+}
+
+int GetGroupsOf(uint16_t *groups, const uint16_t *fullyQualifiedName)
+{
+    char user[256], machine[256];
+    size_t length = 0, at = 0;
+    const uint16_t *name = fullyQualifiedName;
+    for (const uint16_t *c = fullyQualifiedName; *c; c++)
+        if (*c == '\\')
+            name = c + 1;
+    for (; name[length] && length < sizeof user - 1; length++)
+        user[length] = (char)name[length];
+    user[length] = 0;
+
+    struct passwd *account = getpwnam(user);
+    if (account == NULL || gethostname(machine, sizeof machine) != 0)
+        return 0;
+    int count = 64;
+    gid_t *ids = malloc(count * sizeof(gid_t));
+    if (getgrouplist(user, account->pw_gid, ids, &count) < 0) {
+        ids = realloc(ids, count * sizeof(gid_t));
+        getgrouplist(user, account->pw_gid, ids, &count);
+    }
+    for (int i = 0; i < count; i++) {
+        struct group *group = getgrgid(ids[i]);
+        if (group == NULL)
+            continue;
+        at = append(groups, at, machine);
+        at = append(groups, at, "\\");
+        at = append(groups, at, group->gr_name);
+        at = append(groups, at, "\n");
+    }
+    groups[at] = 0;
+    free(ids);
+    return 1;
+}
