@@ -143,7 +143,8 @@ namespace SessionPrelaunch.Common
             }
             else
             {
-                return Environment.MachineName + "\\" + domainName.ToLowerInvariant();
+                // Uppercase like the domain above, so a formatted name formats to itself.
+                return Environment.MachineName.ToUpperInvariant() + "\\" + domainName.ToLowerInvariant();
             }
         }
 

@@ -8,7 +8,7 @@ set -eu
 [ $# -eq 1 ] || { echo "usage: $0 <folder>" >&2; exit 2; }
 mkdir -p "$1"
 install=$(cd "$1" && pwd)
-mkdir -p "$install/UserDesktop/files" "$install/Clients/webserver" "$install/Clients/www/cgi-bin"
+mkdir -p "$install/UserDesktop/files" "$install/Clients/webserver/twofa" "$install/Clients/www/cgi-bin"
 
 # value <registry key below LocalMachine, lowercase> <name> <value>...: one values.xml a key
 values() {

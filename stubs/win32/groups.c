@@ -5,31 +5,21 @@
  * the imports' CharSet.Unicode passes them; the caller's buffer holds 1048576 characters. */
 #include <grp.h>
 #include <pwd.h>
-#include <stdint.h>
 #include <stdlib.h>
 #include <unistd.h>
+#include "utf16.h"
 
 #define BUFFER_CHARS 1048576
-
-/* Appends an ASCII/UTF-8 byte string as UTF-16 code units (names here are ASCII). */
-static size_t append(uint16_t *out, size_t at, const char *text)
-{
-    for (; *text && at < BUFFER_CHARS - 1; text++)
-        out[at++] = (uint16_t)(unsigned char)*text;
-    return at;
-}
 
 int GetGroupsOf(uint16_t *groups, const uint16_t *fullyQualifiedName)
 {
     char user[256], machine[256];
-    size_t length = 0, at = 0;
+    size_t at = 0;
     const uint16_t *name = fullyQualifiedName;
     for (const uint16_t *c = fullyQualifiedName; *c; c++)
         if (*c == '\\')
             name = c + 1;
-    for (; name[length] && length < sizeof user - 1; length++)
-        user[length] = (char)name[length];
-    user[length] = 0;
+    to_utf8(name, user, sizeof user);
 
     struct passwd *account = getpwnam(user);
     if (account == NULL || gethostname(machine, sizeof machine) != 0)
@@ -44,10 +34,10 @@ int GetGroupsOf(uint16_t *groups, const uint16_t *fullyQualifiedName)
         struct group *group = getgrgid(ids[i]);
         if (group == NULL)
             continue;
-        at = append(groups, at, machine);
-        at = append(groups, at, "\\");
-        at = append(groups, at, group->gr_name);
-        at = append(groups, at, "\n");
+        at = append_utf16(groups, BUFFER_CHARS, at, machine);
+        at = append_utf16(groups, BUFFER_CHARS, at, "\\");
+        at = append_utf16(groups, BUFFER_CHARS, at, group->gr_name);
+        at = append_utf16(groups, BUFFER_CHARS, at, "\n");
     }
     groups[at] = 0;
     free(ids);
