@@ -203,8 +203,8 @@ namespace TwoFactor.Common
             }
             else
             {
-                //Local user
-                return Environment.MachineName + "\\" + domainName.ToLowerInvariant();
+                //Local user, uppercased like the domain above, so a formatted name formats to itself
+                return Environment.MachineName.ToUpperInvariant() + "\\" + domainName.ToLowerInvariant();
             }
         }
 

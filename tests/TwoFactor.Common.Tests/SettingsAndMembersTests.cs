@@ -49,13 +49,13 @@ namespace TwoFactor.Common.Tests
         [Fact]
         public void EnabledStatusChecksTheGlobalSwitchThenTheUserSectionThenAnActivatedSecret()
         {
-            new TwoFactorMember(@"CORP\alice", MemberType.User).Enable();
+            new TwoFactorMember("Alice", MemberType.User).Enable();
             TwoFactorSecrets.Activate(@"CORP\carol");
-            Assert.Equal(EnabledStatus.Disabled, new TwoFactorSettings().GetEnabledStatus(@"CORP\alice"));
+            Assert.Equal(EnabledStatus.Disabled, new TwoFactorSettings().GetEnabledStatus("alice"));
 
             TwoFactorSettings.Enable();
             var settings = new TwoFactorSettings();
-            Assert.Equal(EnabledStatus.Enabled, settings.GetEnabledStatus(@"corp\ALICE"));
+            Assert.Equal(EnabledStatus.Enabled, settings.GetEnabledStatus("alice"));
             Assert.Equal(EnabledStatus.Enabled, settings.GetEnabledStatus(@"CORP\carol"));
 
             TwoFactorSecrets.Reset(@"CORP\carol");
