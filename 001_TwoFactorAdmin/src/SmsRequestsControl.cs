@@ -17,9 +17,9 @@ namespace TwoFactor.Admin
     internal class SmsRequestsControl : AbstractControl
     {
         private static readonly ILog log = LogManager.GetLogger("SmsRequestsControl");
-        private List<SmsRequest> smsRequests;
+        private List<TwoFaRequest> smsRequests;
         private ColumnHeader sortingColumn;
-        private SmsRequestSettings settings;
+        private TwoFaRequestSettings settings;
 
         private IContainer components;
         private TableLayoutPanel tableLayoutPanelMain;
@@ -38,7 +38,7 @@ namespace TwoFactor.Admin
             InitializeComponent();
             // Period is read as a number of hours (see IsBlocked) and Threashold as a request
             // count.
-            settings = new SmsRequestSettings(Product.UserDesktopFilesPath);
+            settings = new TwoFaRequestSettings(Product.UserDesktopFilesPath);
             log.Debug("Reading SMS authentication requests settings");
             log.Debug("Period: " + settings.Period.ToString());
             log.Debug("Threashold: " + settings.Threashold.ToString());
@@ -72,9 +72,9 @@ namespace TwoFactor.Admin
             // changes on disk after the control opens are not shown.
             if(smsRequests == null)
             {
-                smsRequests = SmsRequest.Get(Product.SmsRequestPath);
+                smsRequests = TwoFaRequest.Get(Product.TwoFaRequestPath);
             }
-            foreach (SmsRequest smsRequest in smsRequests)
+            foreach (TwoFaRequest smsRequest in smsRequests)
             {
                 // Entries with no requests or an unset first-request time are never listed.
                 if(smsRequest.Requests == 0 || smsRequest.Since == DateTime.MinValue)
@@ -108,7 +108,7 @@ namespace TwoFactor.Admin
         /// Threashold 5, six requests starting at 10:00 UTC block the user until 10:00 UTC the next
         /// day. Five requests never block.
         /// </summary>
-        private bool IsBlocked(SmsRequest requests)
+        private bool IsBlocked(TwoFaRequest requests)
         {
             return requests.Since.AddHours(settings.Period) > DateTime.UtcNow && requests.Requests > settings.Threashold;
         }
@@ -124,7 +124,7 @@ namespace TwoFactor.Admin
             {
                 return;
             }
-            if(listViewSmsRequests.SelectedItems[0].Tag is SmsRequest blockedUser)
+            if(listViewSmsRequests.SelectedItems[0].Tag is TwoFaRequest blockedUser)
             {
                 blockedUser.Reset();
                 // Only the row is removed, and the object stays in the cached list. A later search

@@ -102,7 +102,7 @@ namespace TwoFactor.Admin
                 return;
             }
 
-            if (!string.IsNullOrEmpty(this.textBoxEmail.Text) && !Helper.EmailUtils.IsEmailValid(this.textBoxEmail.Text))
+            if (!string.IsNullOrEmpty(this.textBoxEmail.Text) && !Common.Helper.EmailUtils.IsEmailValid(this.textBoxEmail.Text))
             {
                 MessageBox.Show(Lang.Translate("V16","InvalidEmail"), Lang.Translate("twofactor", "unabletosave"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 this.textBoxEmail.Focus();
