@@ -38,6 +38,10 @@ namespace TwoFactor.Admin
             {
                 this.ShowControl(new LicenseControl());
             }
+            else
+            {
+                this.ShowControl(new UsersControl());
+            }
         }
 
         private void RefreshTextTranslations()
@@ -79,6 +83,11 @@ namespace TwoFactor.Admin
             this.panelScreen.Controls.Add(control);
         }
 
+        private void ButtonUsers_Click(object sender, EventArgs e)
+        {
+            this.ShowControl(new UsersControl());
+        }
+
         private void ButtonSms_Click(object sender, EventArgs e)
         {
             this.ShowControl(new ConfigureTalteriaSMSControl());
@@ -112,7 +121,10 @@ namespace TwoFactor.Admin
             }
         }
 
-        private static Button CreateMenuButton(string name, Image image, EventHandler click)
+        /// <summary>
+        /// A flat white button with its image before its text, as the screens' buttons are.
+        /// </summary>
+        internal static Button CreateButton(string name, Image image, Size size, Padding margin, EventHandler click)
         {
             Button button = new Button();
             button.BackColor = System.Drawing.Color.White;
@@ -122,18 +134,19 @@ namespace TwoFactor.Admin
             button.Font = new System.Drawing.Font("Segoe UI", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             button.Image = image;
             button.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            button.Margin = new System.Windows.Forms.Padding(0, 0, 0, 1);
+            button.Margin = margin;
             button.Name = name;
-            button.Padding = new System.Windows.Forms.Padding(10, 0, 0, 0);
-            button.Size = new System.Drawing.Size(200, 45);
+            button.Size = size;
             button.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             button.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
             button.UseVisualStyleBackColor = false;
-            if (click != null)
-            {
-                button.Click += click;
-            }
+            button.Click += click;
             return button;
+        }
+
+        private static Button CreateMenuButton(string name, Image image, EventHandler click)
+        {
+            return CreateButton(name, image, new System.Drawing.Size(200, 45), new System.Windows.Forms.Padding(0, 0, 0, 1), click);
         }
 
         private void InitializeComponent()
@@ -144,7 +157,7 @@ namespace TwoFactor.Admin
             this.labelLine = new System.Windows.Forms.Label();
             this.flowLayoutPanelMenu = new System.Windows.Forms.FlowLayoutPanel();
             this.panelScreen = new System.Windows.Forms.Panel();
-            this.buttonUsers = CreateMenuButton("buttonUsers", global::TwoFactor.Admin.Properties.Resources.home_users, null);
+            this.buttonUsers = CreateMenuButton("buttonUsers", global::TwoFactor.Admin.Properties.Resources.home_users, this.ButtonUsers_Click);
             this.buttonSms = CreateMenuButton("buttonSms", global::TwoFactor.Admin.Properties.Resources.home_sms, this.ButtonSms_Click);
             this.buttonEmail = CreateMenuButton("buttonEmail", global::TwoFactor.Admin.Properties.Resources.email, this.ButtonEmail_Click);
             this.buttonSmsRequests = CreateMenuButton("buttonSmsRequests", global::TwoFactor.Admin.Properties.Resources.home_reset, this.ButtonSmsRequests_Click);
