@@ -54,8 +54,9 @@ namespace Certes
 
         private async Task<IAccountContext> Account(JObject payload)
         {
-            accountUrl = (await Post(await Directory("newAccount"), payload)).Location;
-            return new AccountContext(this, accountUrl);
+            var response = await Post(await Directory("newAccount"), payload);
+            accountUrl = response.Location;
+            return new AccountContext(this, accountUrl, JObject.Parse(response.Body));
         }
 
         public async Task<IOrderContext> NewOrder(IList<string> identifiers)

@@ -45,20 +45,23 @@ namespace Certes.Acme
     {
         private readonly AcmeContext context;
         private readonly Uri url;
+        private readonly JObject account;
 
-        internal AccountContext(AcmeContext context, Uri url)
+        internal AccountContext(AcmeContext context, Uri url, JObject account)
         {
             this.context = context;
             this.url = url;
+            this.account = account;
         }
 
+        /// <summary>Without new contacts the account's own are sent again, so the update is never empty.</summary>
         public Task Update(IList<string> contact = null, bool agreeTermsOfService = false)
         {
-            var payload = new JObject { ["termsOfServiceAgreed"] = agreeTermsOfService };
-            if (contact != null)
+            var payload = new JObject
             {
-                payload["contact"] = new JArray(contact);
-            }
+                ["contact"] = contact != null ? new JArray(contact) : account["contact"] ?? new JArray(),
+                ["termsOfServiceAgreed"] = agreeTermsOfService
+            };
             return context.Post(url, payload);
         }
     }

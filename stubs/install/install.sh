@@ -3,12 +3,24 @@
 # points the registry's installpath at it. Mono keeps the registry as files; MONO_REGISTRY_PATH
 # moves the local-machine store, so every run using this install sets
 #   MONO_REGISTRY_PATH=<folder>/registry
-# Usage: stubs/install/install.sh <folder>
+# Usage: stubs/install/install.sh <folder> [web root, by default <folder>/Clients/www]
 set -eu
-[ $# -eq 1 ] || { echo "usage: $0 <folder>" >&2; exit 2; }
+[ $# -eq 1 ] || [ $# -eq 2 ] || { echo "usage: $0 <folder> [web root]" >&2; exit 2; }
 mkdir -p "$1"
 install=$(cd "$1" && pwd)
 mkdir -p "$install/UserDesktop/files" "$install/Clients/webserver" "$install/Clients/www/cgi-bin"
+webroot=${2:-$install/Clients/www}
+
+# The programs the product bundles (stubs/bundled) and, in Windows/System32, the Windows host's
+# certutil.exe and wmic.exe (stubs/windows): runs put <folder>/Windows/System32 on PATH. Mono's
+# system folder is empty, so the code's <system>\wbem, where wmic.exe runs, is a wbem folder
+# beside the program in UserDesktop\files.
+stubs=$(cd "$(dirname "$0")/.." && pwd)
+mkdir -p "$install/Java/bin" "$install/Windows/System32" "$install/UserDesktop/files/wbem"
+cp "$stubs/bundled/hand-on.sh" "$install/UserDesktop/files/openssl.exe"
+cp "$stubs/bundled/hand-on.sh" "$install/Java/bin/java.exe"
+cp "$stubs/bundled/hand-on.sh" "$install/Java/bin/keytool.exe"
+cp "$stubs/windows/certutil.exe" "$stubs/windows/wmic.exe" "$install/Windows/System32/"
 
 # value <registry key below LocalMachine, lowercase> <name> <value>...: one values.xml a key
 values() {
@@ -25,6 +37,6 @@ values() {
 }
 for vendor in ralleto "digital river"; do
     values "software/$vendor" installpath "$install"
-    values "software/$vendor/jwts" webrootpath "$install/Clients/www"
+    values "software/$vendor/jwts" webrootpath "$webroot"
 done
 echo "MONO_REGISTRY_PATH=$install/registry"
