@@ -41,16 +41,30 @@ namespace Certes.Acme
         Task<Challenge> Validate();
     }
 
-    internal class AccountContext : IAccountContext
+    /// <summary>An ACME resource, read by POST-as-GET to its URL.</summary>
+    internal abstract class ResourceContext
     {
-        private readonly AcmeContext context;
-        private readonly Uri url;
-        private readonly JObject account;
+        protected readonly AcmeContext context;
+        protected readonly Uri url;
 
-        internal AccountContext(AcmeContext context, Uri url, JObject account)
+        protected ResourceContext(AcmeContext context, Uri url)
         {
             this.context = context;
             this.url = url;
+        }
+
+        protected async Task<JObject> Fetch()
+        {
+            return JObject.Parse((await context.Post(url, null)).Body);
+        }
+    }
+
+    internal class AccountContext : ResourceContext, IAccountContext
+    {
+        private readonly JObject account;
+
+        internal AccountContext(AcmeContext context, Uri url, JObject account) : base(context, url)
+        {
             this.account = account;
         }
 
@@ -66,37 +80,27 @@ namespace Certes.Acme
         }
     }
 
-    internal class OrderContext : IOrderContext
+    internal class OrderContext : ResourceContext, IOrderContext
     {
-        private readonly AcmeContext context;
-        private readonly Uri url;
-
-        internal OrderContext(AcmeContext context, Uri url)
+        internal OrderContext(AcmeContext context, Uri url) : base(context, url)
         {
-            this.context = context;
-            this.url = url;
-        }
-
-        private async Task<JObject> Order()
-        {
-            return JObject.Parse((await context.Post(url, null)).Body);
         }
 
         public async Task<IEnumerable<IAuthorizationContext>> Authorizations()
         {
-            return (await Order())["authorizations"].Select(authz => new AuthorizationContext(context, new Uri((string)authz))).ToList();
+            return (await Fetch())["authorizations"].Select(authz => new AuthorizationContext(context, new Uri((string)authz))).ToList();
         }
 
         public async Task Finalize(byte[] csr)
         {
-            await context.Post(new Uri((string)(await Order())["finalize"]), new JObject { ["csr"] = Key.Base64Url(csr) });
+            await context.Post(new Uri((string)(await Fetch())["finalize"]), new JObject { ["csr"] = Key.Base64Url(csr) });
         }
 
         /// <summary>Waits while the server issues the certificate, then fetches the PEM chain.</summary>
         public async Task<CertificateChain> Download()
         {
             JObject order;
-            while ((string)(order = await Order())["status"] == "processing")
+            while ((string)(order = await Fetch())["status"] == "processing")
             {
                 await Task.Delay(1000);
             }
@@ -108,33 +112,23 @@ namespace Certes.Acme
         }
     }
 
-    internal class AuthorizationContext : IAuthorizationContext
+    internal class AuthorizationContext : ResourceContext, IAuthorizationContext
     {
-        private readonly AcmeContext context;
-        private readonly Uri url;
-
-        internal AuthorizationContext(AcmeContext context, Uri url)
+        internal AuthorizationContext(AcmeContext context, Uri url) : base(context, url)
         {
-            this.context = context;
-            this.url = url;
         }
 
         public async Task<IChallengeContext> Http()
         {
-            var challenge = JObject.Parse((await context.Post(url, null)).Body)["challenges"].First(c => (string)c["type"] == "http-01");
+            var challenge = (await Fetch())["challenges"].First(c => (string)c["type"] == "http-01");
             return new ChallengeContext(context, new Uri((string)challenge["url"]), (string)challenge["token"]);
         }
     }
 
-    internal class ChallengeContext : IChallengeContext
+    internal class ChallengeContext : ResourceContext, IChallengeContext
     {
-        private readonly AcmeContext context;
-        private readonly Uri url;
-
-        internal ChallengeContext(AcmeContext context, Uri url, string token)
+        internal ChallengeContext(AcmeContext context, Uri url, string token) : base(context, url)
         {
-            this.context = context;
-            this.url = url;
             Token = token;
         }
 
@@ -144,7 +138,7 @@ namespace Certes.Acme
 
         public async Task<Challenge> Resource()
         {
-            return JObject.Parse((await context.Post(url, null)).Body).ToObject<Challenge>();
+            return (await Fetch()).ToObject<Challenge>();
         }
 
         public async Task<Challenge> Validate()

@@ -39,9 +39,7 @@ namespace CertificateManager.Tests
         public void RenewReusesTheAccountAndSkipsRemoteDesktopWhenConfiguredNo()
         {
             Install install = RenewInstall("keytype=RS256", "ConfigureCertificateForRDP=no");
-            var run = install.Run("/renew", acme.Environment);
-            Assert.True(run.ExitCode == 0, run.Output);
-            Assert.Contains("ACME account retrieved", run.Output);
+            Assert.Contains("ACME account retrieved", Renew(install));
             Issued(install, "renew.example.com");
             Assert.Empty(install.HostCalls());
             Assert.Contains("Private-Key: (2048 bit", KeyText(install, "renew.example.com"));
@@ -51,8 +49,7 @@ namespace CertificateManager.Tests
         public void RenewBindsRemoteDesktopWhenConfiguredYes()
         {
             Install install = RenewInstall("keytype=ES512", "ConfigureCertificateForRDP=yes");
-            var run = install.Run("/renew", acme.Environment);
-            Assert.True(run.ExitCode == 0, run.Output);
+            Renew(install);
             string sha1 = Issued(install, "renew.example.com");
             Assert.Contains("wmic.exe Win32_TSGeneralSetting SSLCertificateSHA1Hash=" + sha1, install.HostCalls());
             Assert.Contains("ASN1 OID: secp521r1", KeyText(install, "renew.example.com"));
@@ -68,9 +65,8 @@ namespace CertificateManager.Tests
             File.Copy(Path.Combine(acme.Created.CertFolder, Email + ".key"), Path.Combine(keys, Email + ".key"));
             Install.WriteSettings(Path.Combine(lego, "FreeCertificateManager.ini"), "email=" + Email, "domain=legacy.example.com", "keytype=ES384");
 
-            var run = install.Run("/renew", acme.Environment);
+            Renew(install);
 
-            Assert.True(run.ExitCode == 0, run.Output);
             Assert.Equal(File.ReadAllText(Path.Combine(keys, Email + ".key")), File.ReadAllText(Path.Combine(install.CertFolder, Email + ".key")));
             Assert.Contains("domain=legacy.example.com", File.ReadAllText(Path.Combine(install.CertFolder, "FreeCertificateManager.ini"), Encoding.Unicode));
             Issued(install, "legacy.example.com");
@@ -96,6 +92,14 @@ namespace CertificateManager.Tests
             lines.AddRange(settings);
             Install.WriteSettings(Path.Combine(install.CertFolder, "FreeCertificateManager.ini"), lines.ToArray());
             return install;
+        }
+
+        /// <summary>Runs /renew, which must succeed, and gives what it logged.</summary>
+        private string Renew(Install install)
+        {
+            var run = install.Run("/renew", acme.Environment);
+            Assert.True(run.ExitCode == 0, run.Output);
+            return run.Output;
         }
 
         /// <summary>
