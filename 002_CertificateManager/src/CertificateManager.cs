@@ -289,6 +289,7 @@ namespace CertificateManager
 
                 // Writing the legacy settings to certIniPath means the next renew takes the first
                 // branch.
+                Directory.CreateDirectory(certPath);
                 certIni.Write(certIniPath);
                 privateKeyPem = File.ReadAllText(Path.Combine(installPath, "UserDesktop\\files\\.lego\\accounts\\acme-v02.api.letsencrypt.org\\" + email + "\\keys\\" + email + ".key"));
                 // File.Copy throws if <email>.key already exists in the cert folder.

@@ -77,9 +77,10 @@ namespace Certes
         /// <summary>
         /// POSTs a flattened JWS; a null payload is a POST-as-GET. Before an account URL is known the
         /// header carries the public key (jwk), after it the account URL (kid). An error status throws
-        /// with the server's problem document.
+        /// with the server's problem document; a rejected nonce (badNonce) is first retried a few
+        /// times with the fresh nonce that the error response carries (RFC 8555, section 6.5).
         /// </summary>
-        internal async Task<(Uri Location, string Body)> Post(Uri url, JObject payload)
+        internal async Task<(Uri Location, string Body)> Post(Uri url, JObject payload, int attempts = 5)
         {
             var key = (Key)AccountKey;
             if (nonce == null)
@@ -114,6 +115,10 @@ namespace Certes
                 string body = await response.Content.ReadAsStringAsync();
                 if (!response.IsSuccessStatusCode)
                 {
+                    if (attempts > 1 && nonce != null && body.Contains("urn:ietf:params:acme:error:badNonce"))
+                    {
+                        return await Post(url, payload, attempts - 1);
+                    }
                     throw new InvalidOperationException("ACME request to " + url + " failed (" + (int)response.StatusCode + "): " + body);
                 }
                 return (response.Headers.Location, body);

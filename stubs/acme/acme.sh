@@ -31,7 +31,7 @@ JSON
 pebble-challtestsrv -defaultIPv6 "" -dns01 127.0.0.1:8053 -http01 "" -https01 "" -tlsalpn01 "" \
     -management 127.0.0.1:8055 > "$state/dns.log" 2>&1 &
 echo $! > "$state/dns.pid"
-PEBBLE_VA_NOSLEEP=1 PEBBLE_WFE_NONCEREJECT=0 PEBBLE_AUTHZREUSE=0 \
+PEBBLE_VA_NOSLEEP=1 PEBBLE_AUTHZREUSE=0 \
     pebble -config "$state/pebble.json" -dnsserver 127.0.0.1:8053 > "$state/pebble.log" 2>&1 &
 echo $! > "$state/pebble.pid"
 python3 -m http.server 5002 --bind 127.0.0.1 --directory "$3" > "$state/web.log" 2>&1 &

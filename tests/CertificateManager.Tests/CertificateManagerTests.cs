@@ -59,6 +59,8 @@ namespace CertificateManager.Tests
         public void RenewMigratesTheLegacyLegoLayout()
         {
             Install install = acme.NewInstall();
+            // An install upgraded from the .lego layout has no cert folder yet.
+            Directory.Delete(install.CertFolder);
             string lego = Path.Combine(install.Files, ".lego");
             string keys = Path.Combine(lego, "accounts", "acme-v02.api.letsencrypt.org", Email, "keys");
             Directory.CreateDirectory(keys);

@@ -24,13 +24,7 @@ namespace TwoFactor.Common.Tests
             var server = new TcpListener(IPAddress.Loopback, 0);
             server.Start();
             Task<List<string>> session = Task.Run(() => Serve(server));
-            SmtpConfig config = SmtpConfig.Current;
-            config.SmtpHost = "127.0.0.1";
-            config.SmtpPort = ((IPEndPoint)server.LocalEndpoint).Port;
-            config.EmailSender = "admin@example.com";
-            config.SenderDisplayName = "Admin";
-            config.SmtpUsername = "mailer";
-            config.SmtpPassword = AESEncryption.Encrypt("s3cret", "SMTP_PASSWORD_ENCRYPTION_KEY_PLACEHOLDER");
+            SignInTo(server);
 
             EmailUtils.SendMail("bob@example.com", "Test subject", "Test body", "", null);
 
@@ -41,6 +35,21 @@ namespace TwoFactor.Common.Tests
             Assert.Contains("RCPT TO:<bob@example.com>", lines);
             Assert.Contains("Subject: Test subject", lines);
             Assert.Contains("Test body", lines);
+        }
+
+        [Fact]
+        public async Task SendMailWithSslNeverSignsInOverAPlainConnection()
+        {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            Task<List<string>> session = Task.Run(() => Serve(server));
+            SignInTo(server).SmtpUseSsl = true;
+
+            Assert.ThrowsAny<Exception>(() => EmailUtils.SendMail("bob@example.com", "subject", "body"));
+
+            List<string> lines = await session;
+            server.Stop();
+            Assert.DoesNotContain(lines, line => line.StartsWith("AUTH"));
         }
 
         [Fact]
@@ -57,6 +66,19 @@ namespace TwoFactor.Common.Tests
             Assert.ThrowsAny<Exception>(() => EmailUtils.SendMail("bob@example.com", "subject", "body"));
             Assert.True(EmailUtils.IsEmailValid("bob@example.com"));
             Assert.False(EmailUtils.IsEmailValid("bob@"));
+        }
+
+        /// <summary>SMTP settings that sign in as mailer with the stored password to the listener.</summary>
+        private static SmtpConfig SignInTo(TcpListener server)
+        {
+            SmtpConfig config = SmtpConfig.Current;
+            config.SmtpHost = "127.0.0.1";
+            config.SmtpPort = ((IPEndPoint)server.LocalEndpoint).Port;
+            config.EmailSender = "admin@example.com";
+            config.SenderDisplayName = "Admin";
+            config.SmtpUsername = "mailer";
+            config.SmtpPassword = AESEncryption.Encrypt("s3cret", "SMTP_PASSWORD_ENCRYPTION_KEY_PLACEHOLDER");
+            return config;
         }
 
         /// <summary>

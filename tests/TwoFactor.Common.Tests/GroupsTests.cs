@@ -13,15 +13,16 @@ namespace TwoFactor.Common.Tests
         private static readonly string Root = Environment.MachineName + @"\root";
 
         [Theory]
-        [InlineData("root", @"{0}\root", true)]
-        [InlineData("root", @"BUILTIN\root", true)]
-        [InlineData("root", @"{0}\nogroup", false)]
-        [InlineData("no-such-user", @"{0}\root", false)]
+        [InlineData(@"{0}\root", @"{0}\root", true)]
+        [InlineData(@"{0}\root", @"BUILTIN\root", true)]
+        [InlineData(@"{0}\root", @"{0}\nogroup", false)]
+        [InlineData(@"{0}\no-such-user", @"{0}\root", false)]
+        [InlineData(@"OTHERDOM\root", @"{0}\root", false)]
         public void HasOneGroupFindsTheLocalGroupsOfAUser(string user, string group, bool expected)
         {
             List<string> searchedGroups = new List<string> { Environment.MachineName + @"\users", string.Format(group, Environment.MachineName) };
 
-            Assert.Equal(expected, Groups.HasOneGroup(Environment.MachineName + @"\" + user, searchedGroups));
+            Assert.Equal(expected, Groups.HasOneGroup(string.Format(user, Environment.MachineName), searchedGroups));
         }
 
         [Fact]

@@ -20,7 +20,8 @@ namespace TwoFactor.Common.Helper
 
         /// <summary>
         /// Sends a mail through the SMTP settings; the attachment is added only when its bytes are
-        /// given. Throws when the mail cannot be sent.
+        /// given. With SSL the connection is encrypted (TLS at once on port 465, STARTTLS on any
+        /// other) before the password is sent. Throws when the mail cannot be sent.
         /// </summary>
         internal static void SendMail(string to, string subject, string body, string attachmentName = null, byte[] attachment = null)
         {
@@ -43,7 +44,7 @@ namespace TwoFactor.Common.Helper
                 {
                     client.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => true;
                 }
-                client.Connect(config.SmtpHost, config.SmtpPort, config.SmtpUseSsl ? SecureSocketOptions.Auto : SecureSocketOptions.None);
+                client.Connect(config.SmtpHost, config.SmtpPort, config.SmtpUseSsl ? (config.SmtpPort == 465 ? SecureSocketOptions.SslOnConnect : SecureSocketOptions.StartTls) : SecureSocketOptions.None);
                 if (!string.IsNullOrEmpty(config.SmtpUsername))
                 {
                     string password = string.IsNullOrEmpty(config.SmtpPassword) ? "" : AESEncryption.Decrypt(config.SmtpPassword, EncryptionPassword);
