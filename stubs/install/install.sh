@@ -22,6 +22,11 @@ cp "$stubs/bundled/hand-on.sh" "$install/Java/bin/java.exe"
 cp "$stubs/bundled/hand-on.sh" "$install/Java/bin/keytool.exe"
 cp "$stubs/windows/certutil.exe" "$stubs/windows/wmic.exe" "$install/Windows/System32/"
 
+# The English language file and AppControl.ini choosing it (UTF-16 LE with its byte-order mark,
+# as the product writes it).
+cp "$stubs/../003_TwoFactorCommon/languk.ini" "$install/UserDesktop/files/"
+{ printf '\xff\xfe'; printf '[localisation]\r\nlang=languk.ini\r\n' | iconv -t UTF-16LE; } > "$install/UserDesktop/files/AppControl.ini"
+
 # value <registry key below LocalMachine, lowercase> <name> <value>...: one values.xml a key
 values() {
     local key="$install/registry/LocalMachine/$1"; shift
