@@ -83,6 +83,16 @@ namespace CertificateManager.Tests
             Assert.False(File.Exists(Path.Combine(install.CertFolder, "none.example.com.crt")));
         }
 
+        [Fact]
+        public void CreateWithoutSettingsHeaderReturnsOne()
+        {
+            Install install = acme.NewInstall();
+            File.WriteAllText(Path.Combine(install.CertFolder, "FreeCertificateManager.ini"), "email=" + Email + "\r\ndomain=none.example.com\r\n", Encoding.Unicode);
+            // No display: the error's message box fails at once instead of waiting for a click.
+            var run = install.Run("/create", new Dictionary<string, string> { ["DISPLAY"] = "" });
+            Assert.Equal(1, run.ExitCode);
+        }
+
         /// <summary>A fresh install holding the account key of the create run and settings for renew.example.com.</summary>
         private Install RenewInstall(params string[] settings)
         {
