@@ -2,8 +2,9 @@
  * libgroups.so and libgroups_x64.so, which Mono loads for them). GetGroupsOf(buffer,
  * "DOMAIN\user") writes the groups of that user on this machine, one "MACHINE\group" a line,
  * from the local user and group database; false for an unknown user. This machine is in no
- * domain, so a name of any domain but this machine's (any case) or "." is an unknown user. Strings are UTF-16, as
- * the imports' CharSet.Unicode passes them; the caller's buffer holds 1048576 characters. */
+ * domain, so a name of any domain but this machine's (any case) or "." is an unknown user.
+ * Strings are UTF-16, as the imports' CharSet.Unicode passes them; the caller's buffer holds
+ * 1048576 characters. */
 #include <grp.h>
 #include <pwd.h>
 #include <stdlib.h>
