@@ -183,20 +183,22 @@ namespace TwoFactor.Common
             Stopwatch sw = new Stopwatch();
             sw.Start();
 
-            // Fetch groups assigned to user, first attempt
-            if (!FallbackAssignedGroups.ContainsKey(userName))
+            // Fetch groups assigned to user, first attempt; only the searched groups are looked up,
+            // so the answer is kept for this user and these groups together
+            string cacheKey = userName + "\n" + string.Join("\n", searchedGroups);
+            if (!FallbackAssignedGroups.ContainsKey(cacheKey))
             {
-                FallbackAssignedGroups[userName] = GetAllDirectoryServices(userName, searchedGroups);
-                foreach (var group in FallbackAssignedGroups[userName])
+                FallbackAssignedGroups[cacheKey] = GetAllDirectoryServices(userName, searchedGroups);
+                foreach (var group in FallbackAssignedGroups[cacheKey])
                 {
                     log.Info("User belongs to group: " + group);
                 }
             }
 
             sw.Stop();
-            log.Debug(FallbackAssignedGroups[userName].Count.ToString() + " groups assigned found " + sw.Elapsed.TotalSeconds.ToString() + " seconds.");
+            log.Debug(FallbackAssignedGroups[cacheKey].Count.ToString() + " groups assigned found " + sw.Elapsed.TotalSeconds.ToString() + " seconds.");
 
-            return FallbackAssignedGroups[userName].Count > 0;
+            return FallbackAssignedGroups[cacheKey].Count > 0;
         }
 
         /// <summary>
@@ -321,7 +323,7 @@ namespace TwoFactor.Common
                 }
 
                 // Perform domain search if the machine is part of the user domain
-                if (TryGetDomainPrincipalContext(out domainPrincipalContext) && userName.StartsWith(DomainName, StringComparison.InvariantCultureIgnoreCase))
+                if (TryGetDomainPrincipalContext(out domainPrincipalContext) && userName.StartsWith(DomainName + "\\", StringComparison.InvariantCultureIgnoreCase))
                 {
                     try
                     {
@@ -344,7 +346,7 @@ namespace TwoFactor.Common
                                                 log.Debug("Group SAM Account Name: " + groupPrincipal.SamAccountName);
                                                 if (searchedGroups.FindIndex(g => g.Equals(groupName, StringComparison.OrdinalIgnoreCase)) == -1) continue;
 
-                                                var members = groupPrincipal.GetMembers(false);
+                                                using var members = groupPrincipal.GetMembers(false);
                                                 log.Debug("Group has: " + members.Count().ToString() + " members");
 
                                                 foreach (var member in members)
@@ -439,9 +441,9 @@ namespace TwoFactor.Common
         {
             if (string.IsNullOrEmpty(userName)) return false;
 
-            return (!userName.StartsWith(Environment.MachineName, StringComparison.InvariantCultureIgnoreCase) &&
-                    !userName.StartsWith("BUILTIN", StringComparison.InvariantCultureIgnoreCase)) &&
-                    (!IsDomainJoined || !userName.StartsWith(DomainName, StringComparison.InvariantCultureIgnoreCase) || !IsWorkstationTrustedByDomain);
+            return (!userName.StartsWith(Environment.MachineName + "\\", StringComparison.InvariantCultureIgnoreCase) &&
+                    !userName.StartsWith("BUILTIN\\", StringComparison.InvariantCultureIgnoreCase)) &&
+                    (!IsDomainJoined || !userName.StartsWith(DomainName + "\\", StringComparison.InvariantCultureIgnoreCase) || !IsWorkstationTrustedByDomain);
         }
 
         /// <summary>
@@ -505,7 +507,7 @@ namespace TwoFactor.Common
             bool taskSucceeded = false;
             try
             {
-                if (IsWow64())
+                if (IntPtr.Size == 8)
                 {
                     taskSucceeded = GetGroupsOf_x64(sb, userName);
                 }

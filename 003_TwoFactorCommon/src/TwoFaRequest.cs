@@ -80,7 +80,7 @@ namespace TwoFactor.Common
             {
                 since = DateTime.MinValue;
                 log.Debug("Resetting 2FA requests date for user: " + domainName);
-                twoFaRequestFile.Values[TwoFaRequestFileSection.Global][TwoFaRequestFileKey.Since] = since.ToString("yyyy/MM/dd HH:mm:ss");
+                twoFaRequestFile.Values[TwoFaRequestFileSection.Global][TwoFaRequestFileKey.Since] = since.ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture);
                 twoFaRequestFile.Save();
             }
 
@@ -108,7 +108,7 @@ namespace TwoFactor.Common
             {
                 // Update since date
                 Since = DateTime.UtcNow;
-                twoFaRequestFile.Values[TwoFaRequestFileSection.Global][TwoFaRequestFileKey.Since] = Since.ToString("yyyy/MM/dd HH:mm:ss");
+                twoFaRequestFile.Values[TwoFaRequestFileSection.Global][TwoFaRequestFileKey.Since] = Since.ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture);
             }
 
             twoFaRequestFile.Save();

@@ -2,6 +2,7 @@ using IniParser;
 using IniParser.Model;
 using log4net;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -164,6 +165,7 @@ namespace TwoFactor.Common
                         else
                         {
                             log.Error("Failed to acquire exclusive access to 2FA requests user file: " + filePath);
+                            twoFaRequestFile = null;
                         }
                     }
                 }
@@ -173,8 +175,8 @@ namespace TwoFactor.Common
                 log.Error("An error occurred while parsing 2FA authentication requests file for username: " + domainName, e);
             }
 
-            // Null only when an exception escaped before the object was built; callers check for
-            // it.
+            // Null when an exception escaped before the object was built or the file could not be
+            // locked, so its defaults never overwrite the stored count; callers check for it.
             return twoFaRequestFile;
         }
 
@@ -189,7 +191,7 @@ namespace TwoFactor.Common
             data.Sections.AddSection(TwoFaRequestFileSection.Global);
             data[TwoFaRequestFileSection.Global].AddKey(TwoFaRequestFileKey.Login, domainName);
             data[TwoFaRequestFileSection.Global].AddKey(TwoFaRequestFileKey.Requests, "0");
-            data[TwoFaRequestFileSection.Global].AddKey(TwoFaRequestFileKey.Since, DateTime.MinValue.ToString("yyyy/MM/dd HH:mm:ss"));
+            data[TwoFaRequestFileSection.Global].AddKey(TwoFaRequestFileKey.Since, DateTime.MinValue.ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture));
             return data;
         }
     }

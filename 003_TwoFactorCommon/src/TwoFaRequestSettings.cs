@@ -77,8 +77,8 @@ namespace TwoFactor.Common
         /// </summary>
         internal void Save()
         {
-            // This check allows zero, while the constructor rejects it.
-            if (Period < 0)
+            // Zero and negative values are replaced by the default, as in the constructor.
+            if (Period <= 0)
             {
                 Period = DefaultPeriod;
                 // This writes the old file values; the corrected period is written by the final
@@ -89,7 +89,7 @@ namespace TwoFactor.Common
             settings.Values[TwoFaRequestFileSettingsSection.Global][TwoFaRequestFileSettingsKey.Period] = Period.ToString();
             log.Debug("Saving 2FA request setting period: " + Period.ToString());
 
-            if (Threashold < 0)
+            if (Threashold <= 0)
             {
                 Threashold = DefaultThreashold;
             }

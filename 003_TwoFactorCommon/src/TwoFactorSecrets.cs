@@ -20,7 +20,7 @@ namespace TwoFactor.Common
     /// </summary>
     internal class TwoFactorSecrets
     {
-        private const string MutexName = "6D3B1E52-8A41-4C8E-9E0B-2F7C5A9D4B13";
+        private const string MutexName = "Global\\6D3B1E52-8A41-4C8E-9E0B-2F7C5A9D4B13";
         private const string SecretsFileName = "secrets.ini";
         private const string PrefixUser = "User\\";
 

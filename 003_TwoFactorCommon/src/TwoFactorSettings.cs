@@ -49,7 +49,7 @@ namespace TwoFactor.Common {
         /// setters must use this same name, or concurrent read-modify-write cycles can overwrite
         /// each other's changes.
         /// </summary>
-        private const string MutexName = "4FA946C9-0C83-45B2-AEAA-AE3949B1B9EB";
+        private const string MutexName = "Global\\4FA946C9-0C83-45B2-AEAA-AE3949B1B9EB";
         private const string SettingsFileName = "twofactorauth.ini";
 
         private const string PrefixUser = "User\\";

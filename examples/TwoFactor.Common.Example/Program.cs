@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using TwoFactor.Common.Helper;
 using TwoFactor.Common.TwoFactor;
 
@@ -17,9 +16,8 @@ namespace TwoFactor.Common.Example
         {
             var qrCodeProvider = DefaultProviders.DefaultQrCodeProvider;
             byte[] qrCode = qrCodeProvider.GetQrCodeImage("otpauth://totp/Example:alice?secret=JBSWY3DPEHPK3PXP&issuer=Example", 5);
-            // The provider gives the image as Base64 text in UTF-16.
             string qrCodeFile = Path.Combine(Path.GetTempPath(), "otpauth.jpg");
-            File.WriteAllBytes(qrCodeFile, Convert.FromBase64String(Encoding.Unicode.GetString(qrCode)));
+            File.WriteAllBytes(qrCodeFile, qrCode);
             Console.WriteLine("QR code (" + qrCodeProvider.GetMimeType() + ") written to " + qrCodeFile);
 
             Console.WriteLine("Random bytes: " + BitConverter.ToString(DefaultProviders.DefaultRngProvider.GetRandomBytes(8)));

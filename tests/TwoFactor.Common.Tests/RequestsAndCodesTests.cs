@@ -1,8 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
-using System.Text;
 using TwoFactor.Common.Helper;
 using TwoFactor.Common.TwoFactor;
 using Xunit;
@@ -31,6 +31,34 @@ namespace TwoFactor.Common.Tests
 
             stored.Reset();
             Assert.Empty(TwoFaRequest.Get(Product.TwoFaRequestPath));
+        }
+
+        [Fact]
+        public void SmsRequestWindowStartIsKeptUnderACultureWithOtherSeparators()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+                DateTime before = DateTime.UtcNow.AddSeconds(-1);
+                new TwoFaRequest(@"CORP\eve", Product.TwoFaRequestPath).Increment();
+
+                Assert.InRange(new TwoFaRequest(@"CORP\eve", Product.TwoFaRequestPath).Since, before, DateTime.UtcNow);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                new TwoFaRequest(@"CORP\eve", Product.TwoFaRequestPath).Reset();
+            }
+        }
+
+        [Fact]
+        public void CustomSmsProviderReportsARequestThatFails()
+        {
+            bool sent = SmsProvider.CustomSmsProviderMessage.TrySendSms(new TalteriaSmsConfiguration(true, "context", "%CODE%"), "+33612345678", "123456", out string error);
+
+            Assert.False(sent);
+            Assert.NotEmpty(error);
         }
 
         [Fact]
@@ -70,11 +98,11 @@ namespace TwoFactor.Common.Tests
         }
 
         [Fact]
-        public void QrCodeProviderGivesABase64Jpeg()
+        public void QrCodeProviderGivesAJpeg()
         {
             var provider = DefaultProviders.DefaultQrCodeProvider;
 
-            byte[] image = Convert.FromBase64String(Encoding.Unicode.GetString(provider.GetQrCodeImage("otpauth://totp/HOST:bob?secret=JBSWY3DPEHPK3PXP", 4)));
+            byte[] image = provider.GetQrCodeImage("otpauth://totp/HOST:bob?secret=JBSWY3DPEHPK3PXP", 4);
 
             Assert.Equal("image/jpeg", provider.GetMimeType());
             Assert.Equal(new byte[] { 0xFF, 0xD8, 0xFF }, image.Take(3).ToArray());

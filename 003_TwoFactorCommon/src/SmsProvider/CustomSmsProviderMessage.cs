@@ -81,6 +81,8 @@ namespace TwoFactor.Common.SmsProvider
                     catch (Exception ex)
                     {
                         log.Error($"Error when sending sms to {to}", ex);
+                        error = ex.Message;
+                        return false;
                     }
                 }
             }

@@ -11,10 +11,6 @@ namespace TwoFactor.Common.TwoFactor.Providers.Qr
             return "image/jpeg";
         }
 
-        /// <summary>
-        /// The returned bytes are the Base64 text of the JPEG, encoded as UTF-16. They are not the
-        /// raw image bytes.
-        /// </summary>
         public byte[] GetQrCodeImage(string text, int size)
         {
             using (var qrGenerator = new QRCodeGenerator())
@@ -24,7 +20,7 @@ namespace TwoFactor.Common.TwoFactor.Providers.Qr
                 // The size value is passed as the first GetGraphic argument, and the ECC level is
                 // Q.
                 var base64QrCodeImage = qrCode.GetGraphic(size, Color.Black, Color.White, true, Base64QRCode.ImageType.Jpeg);
-                return System.Text.Encoding.Unicode.GetBytes(base64QrCodeImage);
+                return System.Convert.FromBase64String(base64QrCodeImage);
             }
         }
     }
