@@ -72,16 +72,18 @@ namespace TwoFactor.Admin
                     }
                 }
 
-                SettingForm form = new SettingForm(setting);
-                if (DialogResult.OK == form.ShowDialog())
+                using (SettingForm form = new SettingForm(setting))
                 {
-                    // Save only when the dialog changed the value; the list is redrawn either way.
-                    if (form.Setting.Value != oldValue)
+                    if (DialogResult.OK == form.ShowDialog())
                     {
-                        form.Setting.Save();
-                    }
+                        // Save only when the dialog changed the value; the list is redrawn either way.
+                        if (form.Setting.Value != oldValue)
+                        {
+                            form.Setting.Save();
+                        }
 
-                    RefreshSettings();
+                        RefreshSettings();
+                    }
                 }
             }
         }

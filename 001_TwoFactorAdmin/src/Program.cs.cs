@@ -101,14 +101,16 @@ namespace TwoFactor.Admin
                     if (args.Length >= 2)
                     {
                         // ToDictionary throws on a duplicate domain name, so every user member
-                        // must have a distinct DomainName; the lookup is then case-sensitive.
+                        // must have a distinct DomainName; a name is then looked up ignoring case,
+                        // as Windows compares account names.
                         Dictionary<string, TwoFactorMember> members = TwoFactorMember.GetAll().Where(member => { return member.IsUser; }).ToDictionary(member => { return member.DomainName; });
 
                         // Every argument after the switch is one user name; unknown names are
                         // skipped without logging.
                         for (int i = 1; i < args.Length; i++)
                         {
-                            if (members.TryGetValue(args[i], out TwoFactorMember member))
+                            TwoFactorMember member = members.Values.FirstOrDefault(m => m.DomainName.Equals(args[i], StringComparison.InvariantCultureIgnoreCase));
+                            if (member != null)
                             {
                                 log.Info("Resetting 2FA for user [" + args[i] + "]");
                                 member.ResetSecret();

@@ -70,7 +70,7 @@ namespace TwoFactor.Admin
 				}	
 				
 				// Check if URL is not from localhost
-				if (controllerUrl.Contains("127.0.0.1") || controllerUrl.Contains("localhost"))
+				if (controllerUrl.Contains("127.0.0.1") || controllerUrl.ToLowerInvariant().Contains("localhost"))
 				{
 					this.textBoxControllerUrl.ForeColor = Color.Firebrick;
                     pictureBoxMessage.Image = (Bitmap)TwoFactor.Admin.Properties.Resources.status_ko;

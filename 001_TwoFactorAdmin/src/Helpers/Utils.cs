@@ -45,10 +45,12 @@ namespace TwoFactor.Admin.Helpers
                     processStartInfo.CreateNoWindow = true;
                 }
 
-                var process = Process.Start(processStartInfo);
-                if (process != null && wait)
+                using (var process = Process.Start(processStartInfo))
                 {
-                    process.WaitForExit();
+                    if (process != null && wait)
+                    {
+                        process.WaitForExit();
+                    }
                 }
             }
             catch (Exception exception)
