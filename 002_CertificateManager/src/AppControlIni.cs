@@ -47,7 +47,7 @@ namespace CertificateManager
                     if (Data.Sections.Count <= 0)
                     {
                         // The catch below handles this, so any load failure ends in the error
-                        // message and Application.Exit.
+                        // message, Application.Exit and a failed constructor.
                         throw new Exception("Failed to parse 'AppControl.ini' file");
                     }
                 }
@@ -56,6 +56,7 @@ namespace CertificateManager
             {
                 MessageBox.Show(Lang.Translate("V15", "ErrorLoadingConfigurationContactSupport").Replace("%PRODUCT%", Product.DisplayName).Replace("%FILE%", Product.AppControlIniFilePath), Lang.Translate("V15", "ErrorLoadingConfiguration"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 Application.Exit();
+                throw;
             }
         }
 

@@ -518,9 +518,9 @@ namespace CertificateManager
                 return false;
             }
 
-            // "SHA1 Fingerprint=AB:CD:EF" becomes "AB:CD:EF", and the next line makes it "ABCDEF",
-            // the colon-free hex form the WMI hash property is given.
-            string fingerprint = output.Substring("SHA1 Fingerprint=".Length);
+            // "SHA1 Fingerprint=AB:CD:EF" and its line break become "AB:CD:EF", and the next line
+            // makes it "ABCDEF", the colon-free hex form the WMI hash property is given.
+            string fingerprint = output.Substring("SHA1 Fingerprint=".Length).Trim();
             fingerprint = fingerprint.Replace(":", "");
 
             //Use WMI to set the certificate on RDP

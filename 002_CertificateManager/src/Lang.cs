@@ -114,11 +114,11 @@ namespace CertificateManager {
 
             // If no language found in AppControl.ini, try to detect the system language
             if ((String.IsNullOrEmpty(currentLang)) || (!AvailableLangs.ContainsKey(currentLang))) {
-                currentLang = Thread.CurrentThread.CurrentCulture.IetfLanguageTag; // Ex fr-FR
+                currentLang = Thread.CurrentThread.CurrentCulture.IetfLanguageTag.ToLowerInvariant(); // Ex fr-fr, as the available tags are lower case
 
                 // If the system language is not available, try parent version: fr
                 if (!AvailableLangs.ContainsKey(currentLang) && Thread.CurrentThread.CurrentCulture.Parent != null)
-                    currentLang = Thread.CurrentThread.CurrentCulture.Parent.IetfLanguageTag; // Ex fr
+                    currentLang = Thread.CurrentThread.CurrentCulture.Parent.IetfLanguageTag.ToLowerInvariant(); // Ex fr
             }
 
             // If none found, use default
@@ -218,8 +218,12 @@ namespace CertificateManager {
             // load data for current and default language
             if (_defaultData == null)
                 _defaultData = _getData(_getDefaultLang());
-            if (_langData == null)
+            if (_langData == null) {
+                // English answers while the current language is read, since a failed read of
+                // AppControl.ini translates its own error message.
+                _langData = _defaultData;
                 _langData = _getData(_getCurrentLang());
+            }
 
             // A key found in neither file shows as "SECTION-NAME" in upper case, which makes gaps
             // visible in the UI.

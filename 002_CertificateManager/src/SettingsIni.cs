@@ -57,16 +57,19 @@ namespace CertificateManager {
 
             } catch (Exception e) {
                 log.Error(e);
-                // Reading the file again here throws if the failure was that the file could not be
-                // read, escaping the handler.
-                log.Error("File content : '" + File.ReadAllText(this.path) + "'");
+                // The content is logged only when the file can be read at all.
+                try {
+                    log.Error("File content : '" + File.ReadAllText(this.path) + "'");
+                } catch (Exception) {
+                }
                 MessageBox.Show(Lang.Translate("V15", "ErrorLoadingConfigurationContactSupport").Replace("%PRODUCT%", Product.DisplayName).Replace("%FILE%", this.path),
                                 Lang.Translate("V15", "ErrorLoadingConfiguration"),
                                 MessageBoxButtons.OK,
                                 MessageBoxIcon.Error);
-                // Exit only queues shutdown; the constructor still returns, with Data possibly
-                // null.
+                // Exit only queues shutdown, so the constructor fails too rather than return without
+                // data.
                 Application.Exit();
+                throw;
             }
         }
 

@@ -93,6 +93,10 @@ namespace CertificateManager.Tests
             // No display: the error's message box fails at once instead of waiting for a click.
             var run = install.Run("/create", new Dictionary<string, string> { ["DISPLAY"] = "" });
             Assert.Equal(1, run.ExitCode);
+
+            // The error message is translated without the AppControl.ini that names the language.
+            File.Delete(Path.Combine(install.Files, "AppControl.ini"));
+            Assert.Equal(1, install.Run("/create", new Dictionary<string, string> { ["DISPLAY"] = "" }).ExitCode);
         }
 
         /// <summary>A fresh install holding the account key of the create run and settings for renew.example.com.</summary>
