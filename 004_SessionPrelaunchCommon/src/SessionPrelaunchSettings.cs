@@ -32,7 +32,7 @@ namespace SessionPrelaunch.Common
     /// </summary>
     internal class SessionPrelaunchSettings
     {
-        private const string MutexName = "73A20C98-258F-4D72-B012-2490BD42E78B";
+        private const string MutexName = "Global\\73A20C98-258F-4D72-B012-2490BD42E78B";
         private const string SettingsFileName = "sessionprelaunchsettings.ini";
 
         private static readonly ILog log = LogManager.GetLogger("SessionPrelaunchSettings");

@@ -137,7 +137,7 @@ namespace SessionPrelaunch.Common
                     }
                     finally
                     {
-                        group.Dispose();
+                        group?.Dispose();
                     }
                 }
             }

@@ -32,10 +32,18 @@ namespace SessionPrelaunch.Common
             byte[] b = Encoding.Unicode.GetBytes(password);
             cred.credentialBlobSize = (uint)b.Length;
             cred.credentialBlob = Marshal.StringToCoTaskMemUni(password);
-            if (!Win32.CredWrite(ref cred, 0))
+            try
             {
-                log.Error("An error occured while adding credential: " + new Win32Exception(Marshal.GetLastWin32Error()).Message);
-                return false;
+                if (!Win32.CredWrite(ref cred, 0))
+                {
+                    log.Error("An error occured while adding credential: " + new Win32Exception(Marshal.GetLastWin32Error()).Message);
+                    return false;
+                }
+            }
+            finally
+            {
+                // CredWrite copies the blob, so the password is wiped and freed here.
+                Marshal.ZeroFreeCoTaskMemUnicode(cred.credentialBlob);
             }
 
             return true;
