@@ -61,7 +61,7 @@ namespace TwoFactor.Common
             }
             // The mutex name must be built the same way as in Load, so that reads and writes of
             // the same user file exclude each other across processes.
-            var mutexName = "TwoFa Request User File " + filePath.GetHashCode();
+            var mutexName = "Global\\TwoFa Request User File " + filePath.GetHashCode();
 
             using (var mutex = new Mutex(false, mutexName))
             {
@@ -135,7 +135,7 @@ namespace TwoFactor.Common
                 // the first Save.
                 if (File.Exists(filePath))
                 {
-                    var mutexName = "TwoFa Request User File " + filePath.GetHashCode();
+                    var mutexName = "Global\\TwoFa Request User File " + filePath.GetHashCode();
 
                     using (var mutex = new Mutex(false, mutexName))
                     {

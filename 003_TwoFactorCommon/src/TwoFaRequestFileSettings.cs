@@ -40,7 +40,7 @@ namespace TwoFactor.Common
         /// One fixed name is used for all processes, since there is a single settings file per
         /// installation.
         /// </summary>
-        private static readonly string mutexName = "TwoFa Request File Settings";
+        private static readonly string mutexName = "Global\\TwoFa Request File Settings";
 
         private FileIniDataParser parser;
         private string filePath;
