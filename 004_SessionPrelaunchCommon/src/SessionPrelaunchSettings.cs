@@ -101,7 +101,6 @@ namespace SessionPrelaunch.Common
                             if (!section.SectionName.Equals(SessionPrelaunchSettingsSection.Global))
                             {
                                 SessionPrelaunchMember member = null;
-                                string memberName = string.Empty;
                                 string memberType = reloadedSettings.values[section.SectionName][SessionPrelaunchSettingsKey.Type];
                                 // Sections with any other Type, or no Type, are ignored.
                                 if (MemberType.User.Equals(memberType) || MemberType.Group.Equals(memberType))
@@ -118,8 +117,7 @@ namespace SessionPrelaunch.Common
                                         {
                                             memberAlwaysPrelaunch = "yes".Equals(reloadedSettings.values[section.SectionName][SessionPrelaunchSettingsKey.AlwaysPrelaunch]);
                                         }
-                                        memberName = section.SectionName;
-                                        member = new SessionPrelaunchMember(memberName, memberType, memberPrelaunchTime, memberAlwaysPrelaunch);
+                                        member = new SessionPrelaunchMember(section.SectionName, memberType, memberPrelaunchTime, memberAlwaysPrelaunch);
                                         // If two sections give the same DomainName, the first in
                                         // file order wins.
                                         if (member != null && !members.Exists(m => m.DomainName.Equals(member.DomainName)))
@@ -401,13 +399,12 @@ namespace SessionPrelaunch.Common
                     {
                         // Unlike the setters, the name is used exactly as given. Callers pass
                         // SessionPrelaunchMember.DomainName, which is already formatted.
-                        string formattedDomainName = domainName;
                         // Force refresh to set data from file else if file is currently used by another process it will overwrite it
                         SessionPrelaunchSettings reloadedSettings = new SessionPrelaunchSettings();
                         // Adding an existing name overwrites all three keys of that section.
-                        reloadedSettings.values[formattedDomainName][SessionPrelaunchSettingsKey.Type] = type;
-                        reloadedSettings.values[formattedDomainName][SessionPrelaunchSettingsKey.PrelaunchTime] = prelaunchTime.ToString("t", CultureInfo.InvariantCulture);
-                        reloadedSettings.values[formattedDomainName][SessionPrelaunchSettingsKey.AlwaysPrelaunch] = alwaysPrelaunch ? "yes" : "no";
+                        reloadedSettings.values[domainName][SessionPrelaunchSettingsKey.Type] = type;
+                        reloadedSettings.values[domainName][SessionPrelaunchSettingsKey.PrelaunchTime] = prelaunchTime.ToString("t", CultureInfo.InvariantCulture);
+                        reloadedSettings.values[domainName][SessionPrelaunchSettingsKey.AlwaysPrelaunch] = alwaysPrelaunch ? "yes" : "no";
                         reloadedSettings.parser.WriteFile(FilePath, reloadedSettings.values, Encoding.Unicode);
                     }
                     catch (Exception e)
@@ -440,14 +437,13 @@ namespace SessionPrelaunch.Common
                 {
                     try
                     {
-                        string formattedDomainName = domainName;
                         // Force refresh to set data from file else if file is currently used by another process it will overwrite it
                         SessionPrelaunchSettings reloadedSettings = new SessionPrelaunchSettings();
                         // Only writes the file when the section exists, so removing an unknown
                         // name leaves the file untouched.
-                        if (reloadedSettings.values.Sections.ContainsSection(formattedDomainName))
+                        if (reloadedSettings.values.Sections.ContainsSection(domainName))
                         {
-                            reloadedSettings.values.Sections.RemoveSection(formattedDomainName);
+                            reloadedSettings.values.Sections.RemoveSection(domainName);
                             reloadedSettings.parser.WriteFile(FilePath, reloadedSettings.values, Encoding.Unicode);
                         }
                     }

@@ -25,7 +25,7 @@ namespace SessionPrelaunch.Common
         {
             Win32.Credential cred = new Win32.Credential();
             cred.targetName = target;
-            cred.type = 1;  // CRED_TYPE_GENERIC
+            cred.type = (uint)Win32.CRED_TYPE.CRED_TYPE_GENERIC;
             cred.userName = userName;
             cred.attributeCount = 0;
             cred.persist = 3;   // CRED_PERSIST_ENTERPRISE
@@ -84,7 +84,6 @@ namespace SessionPrelaunch.Common
         {
             string tmpDomain = domain.ToLowerInvariant();
             string tmpUsername = username.ToLowerInvariant();
-            string tmpPassword = password;
 
             // A UPN such as "bob@corp" must be given to LogonUser with a null domain. "." tells
             // LogonUser to use the local account database.
@@ -100,7 +99,7 @@ namespace SessionPrelaunch.Common
             log.Debug("Checking credentials for domain: " + tmpDomain + "| username: " + tmpUsername);
             // Call LogonUser to obtain a handle to an access token.  
             IntPtr accessTokenHandle = IntPtr.Zero;
-            bool logonUserResult = Win32.LogonUser(tmpUsername, tmpDomain, tmpPassword, LOGON32_LOGON_NETWORK_CLEARTEXT, LOGON32_PROVIDER_DEFAULT, ref accessTokenHandle);
+            bool logonUserResult = Win32.LogonUser(tmpUsername, tmpDomain, password, LOGON32_LOGON_NETWORK_CLEARTEXT, LOGON32_PROVIDER_DEFAULT, ref accessTokenHandle);
 
             // Check Error code
             int errorCode = Marshal.GetLastWin32Error();
