@@ -41,28 +41,28 @@ namespace TwoFactor.Common
 						Dictionary<string, AuthorizationCodeCache> dictionary = Read();
 						if (dictionary.ContainsKey(code.Code))
 						{
-							log.Debug((object)("Code " + code.Code + " already exists in cache"));
+							log.Debug("Code " + code.Code + " already exists in cache");
 							if (!fromAPSC)
 							{
-								log.Debug((object)"Code is invalid because it has already been used.");
+								log.Debug("Code is invalid because it has already been used.");
 								return false;
 							}
 							if (dictionary[code.Code].Expires <= DateTime.UtcNow)
 							{
-								log.Debug((object)("Code is invalid because it has expired at: " + dictionary[code.Code].Expires.ToString("o")));
+								log.Debug("Code is invalid because it has expired at: " + dictionary[code.Code].Expires.ToString("o"));
 								return false;
 							}
-							log.Debug((object)("Code is still valid until: " + dictionary[code.Code].Expires.ToString("o")));
+							log.Debug("Code is still valid until: " + dictionary[code.Code].Expires.ToString("o"));
 							return true;
 						}
-						log.Debug((object)("Code " + code.Code + " added to cache with expiration date: " + code.Expires.ToString("o")));
+						log.Debug("Code " + code.Code + " added to cache with expiration date: " + code.Expires.ToString("o"));
 						dictionary[code.Code] = code;
 						Persist(dictionary);
 						return true;
 					}
 					catch (Exception ex)
 					{
-						log.Error((object)("An error occurred while adding code: " + code.Code), ex);
+						log.Error("An error occurred while adding code: " + code.Code, ex);
 					}
 					finally
 					{
@@ -84,7 +84,7 @@ namespace TwoFactor.Common
 			}
 			catch (Exception ex)
 			{
-				log.Error((object)"An error occurred while persisting data", ex);
+				log.Error("An error occurred while persisting data", ex);
 			}
 		}
 
@@ -103,7 +103,7 @@ namespace TwoFactor.Common
 			}
 			catch (Exception ex)
 			{
-				log.Error((object)"An error occurred while reading data", ex);
+				log.Error("An error occurred while reading data", ex);
 			}
 			return Clean(dictionary);
 		}
@@ -126,7 +126,7 @@ namespace TwoFactor.Common
 			}
 			catch (Exception ex)
 			{
-				log.Error((object)"An error occurred while cleaning data", ex);
+				log.Error("An error occurred while cleaning data", ex);
 			}
 			return dictionary;
 		}

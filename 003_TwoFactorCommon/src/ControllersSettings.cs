@@ -72,8 +72,8 @@ namespace TwoFactor.Common
 			}
 			catch (Exception ex)
 			{
-				log.Error((object)"An error occured while getting role");
-				log.Error((object)ex);
+				log.Error("An error occured while getting role");
+				log.Error(ex);
 			}
 			return result;
 		}
@@ -91,8 +91,8 @@ namespace TwoFactor.Common
 			}
 			catch (Exception ex)
 			{
-				log.Error((object)"An error occured while setting role");
-				log.Error((object)ex);
+				log.Error("An error occured while setting role");
+				log.Error(ex);
 			}
 		}
 
@@ -108,8 +108,8 @@ namespace TwoFactor.Common
 			}
 			catch (Exception ex)
 			{
-				log.Error((object)"An error occured while getting controller");
-				log.Error((object)ex);
+				log.Error("An error occured while getting controller");
+				log.Error(ex);
 			}
 			return result;
 		}
@@ -127,8 +127,8 @@ namespace TwoFactor.Common
 			}
 			catch (Exception ex)
 			{
-				log.Error((object)"An error occured while setting controller URL");
-				log.Error((object)ex);
+				log.Error("An error occured while setting controller URL");
+				log.Error(ex);
 			}
 		}
 
