@@ -32,7 +32,7 @@ namespace TwoFactor.Common
 
 		public static bool Add(AuthorizationCodeCache code, bool fromAPSC = false)
 		{
-			using (Mutex mutex = new Mutex(initiallyOwned: false, "RDP Cache Codes Controller"))
+			using (Mutex mutex = new Mutex(initiallyOwned: false, MutexName))
 			{
 				if (mutex.WaitOne(TimeSpan.FromSeconds(2.0), exitContext: false))
 				{

@@ -46,7 +46,7 @@ namespace TwoFactor.Common
 		{
 			log = LogManager.GetLogger("ControllerSettings");
 			lockWrite = new object();
-			FilePath = Path.Combine(Product.InstallPath, "controllers.ini");
+			FilePath = Path.Combine(Product.InstallPath, SettingsFileName);
 		}
 
 		internal ControllersSettings()
