@@ -80,8 +80,7 @@ namespace TwoFactor.Common
 						using (var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
 						{
 							int decryptedByteCount = cryptoStream.Read(decryptedData, 0, decryptedData.Length);
-							string decryptedMessage = Encoding.UTF8.GetString(decryptedData, 0, decryptedByteCount);
-							return decryptedMessage;
+							return Encoding.UTF8.GetString(decryptedData, 0, decryptedByteCount);
 						}
 					}
 				}

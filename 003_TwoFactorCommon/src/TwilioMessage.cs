@@ -91,10 +91,9 @@ namespace TwoFactor.Common
                 // Init sets process-wide credentials, so concurrent sends with different accounts
                 // can interfere.
                 TwilioClient.Init(twilio.AccountId, twilio.AuthToken);
-                var messageBody = message;
                 var from = new PhoneNumber(twilio.PhoneNumber);
 
-                r = MessageResource.Create(new PhoneNumber(to), null, from, null, messageBody);
+                r = MessageResource.Create(new PhoneNumber(to), null, from, null, message);
 
                 log.Debug("Twilio message sent to: "  + to + " with ID: " + r.Sid);
             }
