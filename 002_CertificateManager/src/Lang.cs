@@ -53,14 +53,14 @@ namespace CertificateManager {
                             string fileShortname = new Regex("lang([a-zA-Z\\-]+)\\.ini").Match(file).Groups[1].Value;
                             string fileIetfLanguageTag = getIsoCodeFor(fileShortname); // convert langxx.ini for example to appropriate IetfLanguageTag
 
-                            string shortname = CultureInfo.GetCultureInfoByIetfLanguageTag(fileIetfLanguageTag).NativeName;
+                            string nativeName = CultureInfo.GetCultureInfoByIetfLanguageTag(fileIetfLanguageTag).NativeName;
                             // Capitalises the first letter only, for example "français" becomes
                             // "Français"; an empty native name throws and is skipped.
-                            shortname = Char.ToUpper(shortname[0]) + shortname.Substring(1);
+                            nativeName = Char.ToUpper(nativeName[0]) + nativeName.Substring(1);
 
                             // A second file mapping to the same tag makes Add throw, so only the
                             // first file found is kept.
-                            _langs.Add(fileIetfLanguageTag, new Lang(shortname, fileIetfLanguageTag));
+                            _langs.Add(fileIetfLanguageTag, new Lang(nativeName, fileIetfLanguageTag));
                         } catch {
                         }
                     }
