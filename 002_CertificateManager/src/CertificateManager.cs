@@ -257,7 +257,7 @@ namespace CertificateManager
             string[] domains;
             string domain;
             string ConfigureCertificateForRDP;
-            string privateKeyPem;
+            string accountKeyPem;
             SettingsIni certIni;
             if (Directory.Exists(certPath) && File.Exists(certIniPath))
             {
@@ -272,7 +272,7 @@ namespace CertificateManager
                     domains[i] = domains[i].Trim(' ');
                 }
                 ConfigureCertificateForRDP = certIni.Data["settings"]["ConfigureCertificateForRDP"];
-                privateKeyPem = File.ReadAllText(Path.Combine(certPath, email + ".key"));
+                accountKeyPem = File.ReadAllText(Path.Combine(certPath, email + ".key"));
             }
             else
             {
@@ -291,14 +291,14 @@ namespace CertificateManager
                 // branch.
                 Directory.CreateDirectory(certPath);
                 certIni.Write(certIniPath);
-                privateKeyPem = File.ReadAllText(Path.Combine(installPath, "UserDesktop\\files\\.lego\\accounts\\acme-v02.api.letsencrypt.org\\" + email + "\\keys\\" + email + ".key"));
+                accountKeyPem = File.ReadAllText(Path.Combine(installPath, "UserDesktop\\files\\.lego\\accounts\\acme-v02.api.letsencrypt.org\\" + email + "\\keys\\" + email + ".key"));
                 // File.Copy throws if <email>.key already exists in the cert folder.
                 File.Copy(Path.Combine(installPath, "UserDesktop\\files\\.lego\\accounts\\acme-v02.api.letsencrypt.org\\" + email + "\\keys\\" + email + ".key"), Path.Combine(certPath, email + ".key"));
             }
 
             // The stored account key reattaches to the existing account instead of registering a
             // new one.
-            IKey acmeKey = KeyFactory.FromPem(privateKeyPem);
+            IKey acmeKey = KeyFactory.FromPem(accountKeyPem);
             IAcmeContext context = new AcmeContext(WellKnownServers.LetsEncryptV2, acmeKey);
 
             // This looks up the existing account for the key. It does not create one.
@@ -455,14 +455,14 @@ namespace CertificateManager
 
             //PEM files
             string certPem = cert.ToPem();
-            string newprivateKeyPem = privateKey.ToPem();
+            string privateKeyPem = privateKey.ToPem();
 
             //PFX/P12 file
             byte[] pfxBytes = pfxBuilder.Build(friendlyName: domains[0].Replace(".", "") + "_cert", password: "secret");
 
             File.WriteAllBytes(Path.Combine(certPath, domains[0] + ".pfx"), pfxBytes);
             File.WriteAllText(Path.Combine(certPath, domains[0] + ".crt"), certPem);
-            File.WriteAllText(Path.Combine(certPath, domains[0] + ".key"), newprivateKeyPem);
+            File.WriteAllText(Path.Combine(certPath, domains[0] + ".key"), privateKeyPem);
 
             ConvertCertificateFilesAndReloadWebServer(domains[0]);
 
