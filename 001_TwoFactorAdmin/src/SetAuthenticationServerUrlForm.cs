@@ -64,7 +64,7 @@ namespace TwoFactor.Admin
 					// The red text and error icon remain until a later save succeeds, which
 					// restores black and hides the panel.
 					this.textBoxControllerUrl.ForeColor = Color.Firebrick;
-                    pictureBoxMessage.Image = (Bitmap)TwoFactor.Admin.Properties.Resources.status_ko;
+                    pictureBoxMessage.Image = TwoFactor.Admin.Properties.Resources.status_ko;
                     labelMessage.Text = TwoFactor.Common.Lang.Translate("twofactor", "authservererror") + " " + TwoFactor.Common.Lang.Translate("twofactor", "authservererrorurl");
 					return;
 				}	
@@ -73,7 +73,7 @@ namespace TwoFactor.Admin
 				if (controllerUrl.Contains("127.0.0.1") || controllerUrl.ToLowerInvariant().Contains("localhost"))
 				{
 					this.textBoxControllerUrl.ForeColor = Color.Firebrick;
-                    pictureBoxMessage.Image = (Bitmap)TwoFactor.Admin.Properties.Resources.status_ko;
+                    pictureBoxMessage.Image = TwoFactor.Admin.Properties.Resources.status_ko;
                     labelMessage.Text = TwoFactor.Common.Lang.Translate("twofactor", "authservererror") + " " + TwoFactor.Common.Lang.Translate("twofactor", "authservererrorcontroller");
 					return;
 				}
@@ -104,7 +104,7 @@ namespace TwoFactor.Admin
                 if (!Uri.TryCreate(controllerUrl, UriKind.Absolute, out uri))
                 {
                     this.textBoxControllerUrl.ForeColor = Color.Firebrick;
-                    pictureBoxMessage.Image = (Bitmap)TwoFactor.Admin.Properties.Resources.status_ko;
+                    pictureBoxMessage.Image = TwoFactor.Admin.Properties.Resources.status_ko;
                     labelMessage.Text = TwoFactor.Common.Lang.Translate("twofactor", "authservererror") + " " + TwoFactor.Common.Lang.Translate("twofactor", "authservererrorurl");
                     return;
                 }
@@ -116,13 +116,13 @@ namespace TwoFactor.Admin
                 if (!TryValidateServerVersion(uri, out message))
                 {
                     this.textBoxControllerUrl.ForeColor = Color.Firebrick;
-                    pictureBoxMessage.Image = (Bitmap)TwoFactor.Admin.Properties.Resources.status_ko;
+                    pictureBoxMessage.Image = TwoFactor.Admin.Properties.Resources.status_ko;
                     labelMessage.Text = TwoFactor.Common.Lang.Translate("twofactor", "authservererror") + " " + message;
                     return;
                 }
 			} catch (Exception exception) {
                 this.textBoxControllerUrl.ForeColor = Color.Firebrick;
-                pictureBoxMessage.Image = (Bitmap)TwoFactor.Admin.Properties.Resources.status_ko;
+                pictureBoxMessage.Image = TwoFactor.Admin.Properties.Resources.status_ko;
                 labelMessage.Text = TwoFactor.Common.Lang.Translate("twofactor", "authservererror") + " " + exception.Message;
 				return;
 			}
