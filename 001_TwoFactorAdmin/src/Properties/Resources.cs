@@ -1,6 +1,6 @@
 namespace TwoFactor.Admin.Properties
 {
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyT" + "ypedResourceBuilder", "17.0.0.0"), System.Diagnostics.DebuggerNonUserCodeAttribute(), System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0"), System.Diagnostics.DebuggerNonUserCodeAttribute(), System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     internal class Resources
     {
 
