@@ -132,7 +132,7 @@ namespace TwoFactor.Admin
             }
             else
             {
-                this.ReceiveBy = "LetTheUserChoose".ToString();
+                this.ReceiveBy = "LetTheUserChoose";
             }
 
             // Setting DialogResult closes the modal dialog. Both failed checks return before this,
@@ -148,8 +148,7 @@ namespace TwoFactor.Admin
         private void comboBoxCodeVerificationType_SelectedIndexChanged(object sender, EventArgs e)
         {
             ComboBox comboBox = sender as ComboBox;
-            int selectedIndex = comboBox.SelectedIndex;
-            switch (selectedIndex)
+            switch (comboBox.SelectedIndex)
             {
                 case 0:
                     this.textBoxPhoneNumber.Enabled = false;
