@@ -88,9 +88,9 @@ namespace TwoFactor.Admin
             }
         }
 
-        private bool ValidateCustomSmsProviderSenderId(bool isValidAccountId)
+        private bool ValidateCustomSmsProviderSenderId(bool isValidSenderId)
         {
-            if (!isValidAccountId)
+            if (!isValidSenderId)
             {
                 MessageBox.Show(Lang.Translate("V16", "SenderIdIsInvalid"), Lang.Translate("twofactor", "unabletosave"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 this.textBoxSenderId.Focus();
