@@ -89,9 +89,9 @@ namespace TwoFactor.Admin.Helpers
                 var domainName = new System.Text.StringBuilder();
                 var domainNameCapacity = domainName.Capacity;
                 int lastWin32Error = 0;
-                int noAccount = 0;
+                int accountNameUse = 0;
                 
-                if (!Win32.LookupAccountName(null, upn, sid, ref sidLength, domainName, ref domainNameCapacity, out noAccount))
+                if (!Win32.LookupAccountName(null, upn, sid, ref sidLength, domainName, ref domainNameCapacity, out accountNameUse))
                 {
                     lastWin32Error = Marshal.GetLastWin32Error();
 
@@ -100,7 +100,7 @@ namespace TwoFactor.Admin.Helpers
                         sid = new byte[sidLength];
                         domainName.EnsureCapacity(domainNameCapacity);
 
-                        if (!Win32.LookupAccountName(null, upn, sid, ref sidLength, domainName, ref domainNameCapacity, out noAccount))
+                        if (!Win32.LookupAccountName(null, upn, sid, ref sidLength, domainName, ref domainNameCapacity, out accountNameUse))
                         {
                             lastWin32Error = Marshal.GetLastWin32Error();
                             throw new Exception("Lookup Account Name Error Code (2): " + lastWin32Error);
@@ -113,9 +113,9 @@ namespace TwoFactor.Admin.Helpers
                 var loginSBLength = loginSB.Capacity;
                 var domainSB = new System.Text.StringBuilder();
                 var domainSBLength = domainSB.Capacity;
-                int passwordAge;
+                int accountSidUse;
 
-                if (!Win32.LookupAccountSid(null, sid, loginSB, ref loginSBLength, domainSB, ref domainSBLength, out passwordAge))
+                if (!Win32.LookupAccountSid(null, sid, loginSB, ref loginSBLength, domainSB, ref domainSBLength, out accountSidUse))
                 {
                     lastWin32Error = Marshal.GetLastWin32Error();
 
@@ -124,7 +124,7 @@ namespace TwoFactor.Admin.Helpers
                         loginSB.EnsureCapacity(loginSBLength);
                         domainSB.EnsureCapacity(domainSBLength);
 
-                        if (!Win32.LookupAccountSid(null, sid, loginSB, ref loginSBLength, domainSB, ref domainSBLength, out passwordAge))
+                        if (!Win32.LookupAccountSid(null, sid, loginSB, ref loginSBLength, domainSB, ref domainSBLength, out accountSidUse))
                         {
                             lastWin32Error = Marshal.GetLastWin32Error();
                             throw new Exception("Lookup Account SID Error Code (2): " + lastWin32Error);
