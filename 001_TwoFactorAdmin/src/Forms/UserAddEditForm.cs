@@ -101,7 +101,7 @@ namespace TwoFactor.Admin.Forms
                 defaultLocation = Locations.JoinedDomain;
             }
 
-            var p = new DirectoryObjectPickerDialog
+            var picker = new DirectoryObjectPickerDialog
             {
                 AllowedObjectTypes = ObjectTypes.Users,
                 DefaultObjectTypes = ObjectTypes.Users,
@@ -112,9 +112,9 @@ namespace TwoFactor.Admin.Forms
                 AttributesToFetch = { "sAMAccountName", "mobile", "objectSid" }
             };
 
-            if (p.ShowDialog() == DialogResult.OK)
+            if (picker.ShowDialog() == DialogResult.OK)
             {
-                foreach (DirectoryObject user in p.SelectedObjects)
+                foreach (DirectoryObject user in picker.SelectedObjects)
                 {
                     // Local accounts have no sAMAccountName attribute, so a null first attribute
                     // marks a local user.
@@ -128,15 +128,15 @@ namespace TwoFactor.Admin.Forms
                         {
                             // Capacities are passed in as buffer sizes; LookupAccountSid updates
                             // them and fails when a buffer is too small.
-                            var domain = new StringBuilder(104);
-                            var domainSize = domain.Capacity;
-                            var name = new StringBuilder(15);
+                            var name = new StringBuilder(104);
                             var nameLength = name.Capacity;
+                            var domain = new StringBuilder(15);
+                            var domainLength = domain.Capacity;
 
-                            if (Win32.LookupAccountSid(null, (byte[])user.FetchedAttributes[2], domain, ref domainSize,
-                                                      name, ref nameLength, out _))
+                            if (Win32.LookupAccountSid(null, (byte[])user.FetchedAttributes[2], name, ref nameLength,
+                                                      domain, ref domainLength, out _))
                             {
-                                userDomainName = name.ToString().ToUpperInvariant() + "\\" + domain.ToString().ToLowerInvariant();
+                                userDomainName = domain.ToString().ToUpperInvariant() + "\\" + name.ToString().ToLowerInvariant();
                             }
                             else
                             {
